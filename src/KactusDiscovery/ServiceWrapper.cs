@@ -2,6 +2,11 @@ namespace KactusDiscovery
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
+    using System.Reflection;
+    using System.Runtime.Remoting;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
     using System.Runtime.Serialization;
     using System.ServiceModel;
     using System.ServiceModel.Description;
@@ -19,7 +24,45 @@ namespace KactusDiscovery
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             KnownTypesSerializer.Apply(factory.Endpoint);
-            Channel = factory.CreateChannel();
+            Channel = (T)new TransportErrors(factory.CreateChannel()).GetTransparentProxy();
+        }
+
+        /// <summary>
+        /// Passes every call to the WCF channel. Mono lets a broken connection surface as an
+        /// IOException, where WCF reports a CommunicationException; this raises the latter.
+        /// </summary>
+        private class TransportErrors : RealProxy, IRemotingTypeInfo
+        {
+            private readonly T channel;
+
+            public TransportErrors(T channel) : base(typeof(T))
+            {
+                this.channel = channel;
+            }
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type fromType, object o)
+            {
+                return fromType.IsInstanceOfType(channel);
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                object[] args = call.Args;
+                try
+                {
+                    object result = call.MethodBase.Invoke(channel, args);
+                    return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    Exception error = ex.InnerException;
+                    if (error is IOException) { error = new CommunicationException(error.Message, error); }
+                    return new ReturnMessage(error, call);
+                }
+            }
         }
     }
 
