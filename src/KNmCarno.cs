@@ -53,12 +53,13 @@ namespace KNmCarnoBD
         #region Implementation of Midas.IAppServer
         /// <summary>
         /// Keeps both values so a later reconnect can create an equivalent channel. Each call
-        /// replaces the channel in use.
+        /// aborts and replaces the channel in use.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) { ((IClientChannel)(com)).Abort(); }
             this.com = new KactusDiscovery.ServiceWrapper<IKNmCarnoWCF>(valueA, valueB).Channel;
         }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmCarnoBD.Tests
@@ -108,11 +110,13 @@ namespace KNmCarnoBD.Tests
         public void ReconnectsLogsInAgainAndRetries()
         {
             KNmCarno server = stand.Connect("luis");
+            object channel = typeof(KNmCarno).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
             stand.Restart();
             Store(stand.Connect(), "Turnos");
             object parameters = "";
             object rows = server.AS_GetRecords("Turnos", -1, out count, 0, "", ref parameters, ref ownerData);
             Assert.Equal(2, ((object[])rows).Length);
+            Assert.Equal(CommunicationState.Closed, ((ICommunicationObject)channel).State);
 
             stand.Restart();
             object dataOut;
