@@ -50,7 +50,7 @@ namespace KNmCarnoBD
             this.Set_Appserver(g_valueA, g_valueB);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) { throw new System.Runtime.InteropServices.COMException(g_Txterror); }
         }
-        #region Implementation of Midas.IAppServer
+        #region Metodos Principales
         /// <summary>
         /// Keeps both values so a later reconnect can create an equivalent channel. Each call
         /// aborts and replaces the channel in use.
