@@ -373,8 +373,7 @@ namespace KNmCarnoBD
         {
             try
             {
-                DateTime resultado = com.BuscarFechaServidor();
-                return resultado;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -448,8 +447,7 @@ namespace KNmCarnoBD
             try
             {
                 System.Object[] arrPasoDatosIn = (System.Object[])pDataIN;
-                int resultado = com.GenerarRMT(arrPasoDatosIn);
-                return resultado;
+                return com.GenerarRMT(arrPasoDatosIn);
             }
             catch (FaultException ex)
             {
