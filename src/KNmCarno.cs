@@ -121,7 +121,7 @@ namespace KNmCarnoBD
             if (CommandText == null){CommandText = "";}
             if (Params is System.DBNull){Params = "";}
             object[] g_Params;
-            if (Params is object[] && !(Params is System.DBNull)){g_Params = (object[])Params;}
+            if (Params is object[]){g_Params = (object[])Params;}
             else{g_Params = new object[1]{Params};}
           
             try
