@@ -120,15 +120,15 @@ namespace KNmCarnoBD
             // non-array value is wrapped as it is, so 5 becomes {5}.
             if (CommandText == null){CommandText = "";}
             if (Params is System.DBNull){Params = "";}
-            object[] g_Params;
-            if (Params is object[]){g_Params = (object[])Params;}
-            else{g_Params = new object[1]{Params};}
+            object[] arrParams;
+            if (Params is object[]){arrParams = (object[])Params;}
+            else{arrParams = new object[1]{Params};}
           
             try
             {
-                object row = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref g_Params, ref OwnerData);
+                object row = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // Params is reset to "" after every successful call. Whatever the service wrote
-                // back into g_Params is not returned to the caller.
+                // back into arrParams is not returned to the caller.
                 Params = "";
                 return row;
             }
@@ -139,14 +139,14 @@ namespace KNmCarnoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object row = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref g_Params, ref OwnerData);
+                object row = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return row;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object row = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref g_Params, ref OwnerData);
+                object row = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return row;
             }
@@ -163,12 +163,12 @@ namespace KNmCarnoBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] gData;
-            if (!(Data is System.DBNull)) { gData = (object[])Data; }
-            else { gData = new object[1] { "" }; }
+            object[] arrData;
+            if (!(Data is System.DBNull)) { arrData = (object[])Data; }
+            else { arrData = new object[1] { "" }; }
             try
             {
-                return com.AS_DataRequest(ProviderName, gData);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (FaultException ex)
             {
@@ -177,7 +177,7 @@ namespace KNmCarnoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, gData);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (TimeoutException ex)
             {
